@@ -1,0 +1,9 @@
+namespace EvraDex.Common
+{
+    /// <summary>
+    /// State of the main window kept by App.AppCommands.
+    /// </summary>
+    public class WindowStatus
+    {
+    }
+}
