@@ -2,7 +2,6 @@ using Microsoft.VisualBasic.Logging;
 using Microsoft.Win32;
 using Microsoft.Web.WebView2.Core;
 using PdfSharp.Xps;
-using SimpleViewerIV;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

@@ -8,7 +8,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using System.Drawing;
-using EvraDex.Views;
 using EvraDex.Common;
 using EvraDex.Properties;
 

@@ -1,0 +1,24 @@
+using EvraDex.Helper;
+
+namespace EvraDex.ViewModels
+{
+    /// <summary>
+    /// A view model that belongs to the application's RootViewModel.
+    /// </summary>
+    public abstract class AttachedViewModel : ViewModelBase
+    {
+        protected AttachedViewModel(RootViewModel root)
+        {
+            Root = root;
+        }
+
+        public RootViewModel Root { get; }
+
+        /// <summary>
+        /// Called once by the RootViewModel when the application has started.
+        /// </summary>
+        internal virtual void OnApplicationLoaded()
+        {
+        }
+    }
+}
