@@ -639,9 +639,9 @@ namespace EvraDex
                         var currfileID = App.Current.ViewModel.SelectedFile.SelectedFiles.Where(x => x.IsSelected).First().ID;
                         var maxFileID = currfileID - 1;
 
-                        // The previous recording is the ID one lower, and ID 0 or below is never
-                        // loaded. LoadVideo gets true here and false when moving forward.
-                        if(maxFileID > 0)
+                        // The previous recording is the ID one lower, down to ID 0, the first in the
+                        // list. LoadVideo gets true here and false when moving forward.
+                        if(maxFileID >= 0)
                         {
                             App.Current.MainWindow.LoadVideo(maxFileID, true);
 

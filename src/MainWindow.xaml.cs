@@ -321,6 +321,7 @@ namespace EvraDex
             btnCopy.Click += BtnCopy_Click;
             btnViedo.Click += BtnVideo_Click;
             btnTrash.Click += BtnTrash_Click;
+            btnSelectDate.Click += BtnSelectDate_Click;
             MaxButton.Click += MaxButton_Click;
 
             // ShowTimeLine must run before any LoadVideo, which clears and fills the chart
@@ -409,6 +410,23 @@ namespace EvraDex
         {
             if (!string.IsNullOrEmpty(selectFloderPath))
                 LoadPlayerList();
+        }
+
+        /// <summary>
+        /// The chosen period is written into the four pickers; their ValueChanged handlers
+        /// rebuild the list.
+        /// </summary>
+        private void BtnSelectDate_Click(object sender, RoutedEventArgs e)
+        {
+            DateSelector dateSelector = new DateSelector();
+            dateSelector.Owner = this;
+            if (dateSelector.ShowDialog() == true)
+            {
+                dtpStartDT.Text = dateSelector.selectDateTime.startDt;
+                dtpStartTime.Text = dateSelector.selectDateTime.startTi;
+                dtpEndDT.Text = dateSelector.selectDateTime.endDT;
+                dtpEndTime.Text = dateSelector.selectDateTime.endTi;
+            }
         }
 
         private void MaxButton_Click(object sender, RoutedEventArgs e)
@@ -553,7 +571,7 @@ namespace EvraDex
                     }
                     catch (Exception ex)
                     {
-                        MessageBox.Show(FindResource("DeleteWarning").ToString());
+                        MessageBox.Show(FindResource("DeleteFail").ToString());
                         Console.WriteLine("Delete Fail:" + ex.Message);
                         failed = true;
                     }
@@ -563,7 +581,7 @@ namespace EvraDex
 
             progress.Close();
             if (!failed)
-                MessageBox.Show(FindResource("DeleteFail").ToString());
+                MessageBox.Show(Properties.Resources.Success);
         }
 
         private void BtnVideo_Click(object sender, RoutedEventArgs e)

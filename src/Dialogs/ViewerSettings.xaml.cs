@@ -200,14 +200,13 @@ namespace EvraDex.Dialogs
         }
         private void PasswordBox1_LostFocus(object sender, RoutedEventArgs e)
         {
-            int selectedIndex = Tab.SelectedIndex;
             switch (Tab.SelectedIndex)
             {
                 case 0:
-                    PasswordBox1Verification(PasswordBox4, selectedIndex);
+                    PasswordBox1Verification(PasswordBox4, 1);
                     break;
                 case 1:
-                    PasswordBox1Verification(PasswordBox1, selectedIndex);
+                    PasswordBox1Verification(PasswordBox1, 0);
                     break;
             }
         }
@@ -357,8 +356,28 @@ namespace EvraDex.Dialogs
                     break;
             }
         }
+        /// <summary>
+        /// Marks the box as normal (flag true) or in error. Its button and message share the
+        /// box's number, so PasswordBox4 pairs with PasswordErrorButton4 and PasswordErrorMessage4.
+        /// </summary>
         private void SetBorderBrush(PasswordBox sender, bool flag = true)
         {
+            DependencyObject border = ((DockPanel)sender.Parent).Parent;
+            string number = sender.Name.Substring("PasswordBox".Length);
+            Button errorButton = (Button)FindName("PasswordErrorButton" + number);
+            Label errorMessage = (Label)FindName("PasswordErrorMessage" + number);
+            if (flag)
+            {
+                ((Border)border).BorderBrush = Brushes.White;
+                errorButton.Visibility = Visibility.Hidden;
+                errorMessage.Visibility = Visibility.Hidden;
+            }
+            else
+            {
+                ((Border)border).BorderBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#FFCE4949"));
+                errorButton.Visibility = Visibility.Visible;
+                errorMessage.Visibility = Visibility.Visible;
+            }
         }
         /// <summary>
         /// On a tab switch, the entries and borders of the other password tab are cleared, so stale
