@@ -206,6 +206,10 @@ namespace EvraDex
             Media01.MediaOpened += Media01_MediaOpened1;
             Media01.MediaOpening += Media01_MediaOpening1;
             Media01.MediaEnded += Media01_MediaEnded1;
+            Media01.MediaFailed += OnMediaFailed;
+            Media02.MediaFailed += OnMediaFailed;
+            Media03.MediaFailed += OnMediaFailed;
+            Media01.MessageLogged += OnMediaMessageLogged;
 
             // Side views are scaled to 440 px wide; "-1" takes the height from the aspect ratio.
             Media02.MediaOpening += (snd, ev) =>
@@ -330,6 +334,7 @@ namespace EvraDex
             ShowTimeLine();
             LoadGoogleMap();
             InitializeMediaEvents();
+            BindMediaRenderingEvents();
 
             VersionCode.Content = Assembly.GetExecutingAssembly().GetName().Version.ToString();
             // The defaults are set before the ValueChanged handlers are attached, so they do not

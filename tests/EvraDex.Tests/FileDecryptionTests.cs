@@ -9,8 +9,12 @@ using Xunit;
 
 namespace EvraDex.Tests
 {
-    public class FileDecryptionTests
+    public class FileDecryptionTests : IDisposable
     {
+        readonly string dir = Directory.CreateTempSubdirectory().FullName;
+
+        public void Dispose() => Directory.Delete(dir, true);
+
         const string R1 = "$GNSS,A,35.681236,139.767125,12.5,120,118,0000AB12,12,1,0,0,1,0,100,-200,300,-400,500,10,20,30,40,50,4096,4000,4100,4050,4096";
         const string R2 = "$GNSS,V,-33.5,-70.25,0,1,2,D2,7,0,1,1,0,1,1,2,3,4,5,6,7,8,9,10,11,12,13,14,15";
 
@@ -32,9 +36,8 @@ namespace EvraDex.Tests
             .Concat(g.FB.Select(x => (object)x.VeloFB)).Concat(g.LR.Select(x => (object)x.VeloLR)).Concat(g.UD.Select(x => (object)x.VeloUD))
             .Select(o => o is bool b ? (b ? "1" : "0") : Convert.ToString(o, CultureInfo.InvariantCulture)));
 
-        static string Write(string name, byte[] data)
+        string Write(string name, byte[] data)
         {
-            string dir = Directory.CreateTempSubdirectory().FullName;
             File.WriteAllBytes(Path.Combine(dir, name), data);
             return Path.Combine(dir, name);
         }
@@ -82,7 +85,7 @@ namespace EvraDex.Tests
         [Fact]
         public async Task MissingFile_LeavesOutputPathNullAndDecryptGNSSThrows()
         {
-            string missing = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".ts");
+            string missing = Path.Combine(dir, "missing.ts");
 
             Assert.Null((await FileDecryption.DecryptFile(missing, true)).OutputPath);
             Assert.ThrowsAny<IOException>(() => FileDecryption.DecryptGNSS(missing));
