@@ -538,7 +538,7 @@ namespace EvraDex
                                 }
                             }
 
-                            using (img1)
+                            using (img1) using (img2) using (img3)
                             if (img1 != null && img2 == null && img3 == null)
                                 {
                                     using (Bitmap bmp = new Bitmap(1280, 720))//保存先画像ファイルの大きさ

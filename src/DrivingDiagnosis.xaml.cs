@@ -53,14 +53,18 @@ namespace EvraDex
 
         private async void Init(List<SelectedFiles> files)
         {
-            // One record a second. A recording whose A file cannot be read is skipped.
+            // One record a second. A recording whose A file cannot be read is skipped. The
+            // decrypted copy of the recording that is loaded is held by the player, so its
+            // records come from currentVideoA.
             var packets = new List<GNSSPacket>();
             foreach (SelectedFiles file in files.Where(x => !string.IsNullOrEmpty(x.APath)))
             {
                 try
                 {
                     packets.AddRange(Settings.Default.IsDecodedVideo
-                        ? (await FileDecryption.DecryptFile(file.APath, true)).Packets
+                        ? (file.APath == App.Current.currentVideoA?.InputPath
+                            ? App.Current.currentVideoA.Packets
+                            : (await FileDecryption.DecryptFile(file.APath, true)).Packets)
                         : FileDecryption.DecryptGNSS(file.APath));
                 }
                 catch (Exception ex)

@@ -81,7 +81,7 @@ namespace EvraDex
             item = _gNSSPackets[_index];
 
             // Init is async void, so the constructor goes on to ImageLoad and LoadGoogleMap while
-            // the WebView2 environment is still being created. The lamp colours are set only after
+            // the WebView2 control is still initialising. The lamp colours are set only after
             // this await.
             await InitializeAsync();
 
@@ -151,8 +151,8 @@ namespace EvraDex
             }
             // The browser profile is kept under LocalApplicationData\tmp, not next to the
             // executable.
-            var webView2Environment = await CoreWebView2Environment.CreateAsync(userDataFolder: address);
-            await webGoogleMap.EnsureCoreWebView2Async(webView2Environment);
+            webGoogleMap.CreationProperties = new Microsoft.Web.WebView2.Wpf.CoreWebView2CreationProperties { UserDataFolder = address };
+            await webGoogleMap.EnsureCoreWebView2Async();
             webGoogleMap.NavigationCompleted += WebGoogleMap_NavigationCompleted2;
         }
 
@@ -459,6 +459,8 @@ namespace EvraDex
 
             #region create a new window for print
             var reportControl = new PrintWindow.KYTReportControll(LeftImageSource, SpeedChartImageSource, txtUser.Text, txtMemo1.Text, txtMemo2.Text, txtMemo3.Text, bitmap, item);
+            reportControl.Width = printSize.Width;
+            reportControl.Height = printSize.Height;
 
             page.Children.Add(reportControl);
             ((IAddChild)pageContent).AddChild(page);

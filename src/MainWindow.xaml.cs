@@ -385,8 +385,8 @@ namespace EvraDex
             if (!File.Exists(userDataFolder))
                 Directory.CreateDirectory(userDataFolder);
 
-            CoreWebView2Environment environment = await CoreWebView2Environment.CreateAsync(null, userDataFolder, null);
-            await webGoogleMap.EnsureCoreWebView2Async(environment);
+            webGoogleMap.CreationProperties = new Microsoft.Web.WebView2.Wpf.CoreWebView2CreationProperties { UserDataFolder = userDataFolder };
+            await webGoogleMap.EnsureCoreWebView2Async();
             webGoogleMap.NavigationCompleted += WebGoogleMap_NavigationCompleted;
         }
 
@@ -1137,7 +1137,7 @@ namespace EvraDex
 
                 // using accepts null. A null mainImage reaches DrawImage in the multi-image
                 // branch, throws there, and ends in the outer catch with KYTWarning.
-                using (mainImage)
+                using (mainImage) using (subImage1) using (subImage2)
                 {
                     // One image gives a 1280×720 JPEG. More images give 1280×1080: the main image
                     // at 1280×720 on top and two 640×360 tiles below at x 0 and 640 (720 + 360 =
@@ -1429,10 +1429,12 @@ namespace EvraDex
             }
             else if (loadFromEnd)
             {
-                // Opening at the end needs NaturalDuration to have a value on all three players.
+                // Opening at the end needs NaturalDuration, which only a player with a source has.
                 await Media01.Seek(Media01.NaturalDuration.Value);
-                await Media02.Seek(Media02.NaturalDuration.Value);
-                await Media03.Seek(Media03.NaturalDuration.Value);
+                if (Media02.Source != null)
+                    await Media02.Seek(Media02.NaturalDuration.Value);
+                if (Media03.Source != null)
+                    await Media03.Seek(Media03.NaturalDuration.Value);
             }
 
             // Media01 shows for PlayerIndex 0 or 1, Media02 for 0 or 2, Media03 for 0 or 3. A side

@@ -101,13 +101,13 @@ namespace EvraDex.Dialogs
                     {
                         MessageBox.Show(error_message);
                     }
-                    else if ((PasswordBox3Verification(PasswordBox2, PasswordBox3) || PasswordBox3Verification(PasswordBox5, PasswordBox6)))
+                    else if ((PasswordBox3Verification(PasswordBox3, PasswordBox2) || PasswordBox3Verification(PasswordBox6, PasswordBox5)))
                     {
                         MessageBox.Show(FindResource("PasswordDiffError")?.ToString());
                     }
                     else
                     {
-                        MessageBox.Show(FindResource("PasswordDiffError")?.ToString());
+                        MessageBox.Show(FindResource("AlarmCheckField")?.ToString());
                     }
                     return;
                 }

@@ -8,10 +8,12 @@ namespace EvraDex.Extensions
         /// <summary>
         /// The stored form of a password: its SHA-256 (UTF-8) as lowercase hex, so the settings
         /// never hold the clear password. A typed password is checked by comparing its stored
-        /// form with the setting.
+        /// form with the setting. An empty password stays empty, the windows' "no password".
         /// </summary>
         public static string PasswordDecode(this string password)
         {
+            if (string.IsNullOrEmpty(password))
+                return "";
             using (SHA256 sha = SHA256.Create())
             {
                 byte[] hash = sha.ComputeHash(Encoding.UTF8.GetBytes(password));

@@ -15,7 +15,7 @@ namespace EvraDex.ViewModels
         public RootViewModel Root { get; }
 
         /// <summary>
-        /// Called once by the RootViewModel when the application has started.
+        /// The base of the view models' OnApplicationLoaded overrides; nothing calls it.
         /// </summary>
         internal virtual void OnApplicationLoaded()
         {

@@ -1,4 +1,3 @@
-using System.Windows;
 using EvraDex.Helper;
 
 namespace EvraDex.ViewModels
@@ -13,17 +12,6 @@ namespace EvraDex.ViewModels
             SelectedFile = new SelectedFileViewModel(this);
             SpeedChart = new SpeedChartViewModel(this);
             Controller = new ControllerViewModel(this);
-
-            // The resource is created before Application.Run, so Startup is still to come.
-            if (Application.Current != null)
-            {
-                Application.Current.Startup += (s, e) =>
-                {
-                    SelectedFile.OnApplicationLoaded();
-                    SpeedChart.OnApplicationLoaded();
-                    Controller.OnApplicationLoaded();
-                };
-            }
         }
 
         public SelectedFileViewModel SelectedFile { get; }

@@ -1,11 +1,15 @@
 // Stand-in for the FFME.Windows media player (not served by the package registry here): the
-// MediaElement control with the members the application uses. It decodes and renders nothing; it
-// keeps the player's state (source, playback state, position, duration, speed, volume) the way
-// the real control reports it, so the code driving the three players runs its normal paths.
+// MediaElement control with the members the application uses. It decodes and renders nothing (a
+// black area); it keeps the player's state (source, playback state, position, duration, speed,
+// volume) the way the real control reports it, so the code driving the three players runs its
+// normal paths. While playing, a dispatcher timer moves the position by the elapsed time times
+// SpeedRatio; at the end it stops there and raises MediaEnded.
 using System;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Media;
+using System.Windows.Threading;
 using Unosquare.FFME.Common;
 
 namespace Unosquare.FFME
@@ -22,6 +26,19 @@ namespace Unosquare.FFME
         /// One frame at 30 frames per second, the distance a frame step moves.
         /// </summary>
         private static readonly TimeSpan FrameStep = TimeSpan.FromTicks(TimeSpan.TicksPerSecond / 30);
+
+        private readonly DispatcherTimer _clock = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(40) };
+
+        private DateTime _lastTick;
+
+        /// <summary>
+        /// The background lets WPF route clicks to the control.
+        /// </summary>
+        public MediaElement()
+        {
+            Background = Brushes.Black;
+            _clock.Tick += OnClockTick;
+        }
 
         public static readonly DependencyProperty SourceProperty = DependencyProperty.Register(
             nameof(Source), typeof(Uri), typeof(MediaElement),
@@ -72,15 +89,14 @@ namespace Unosquare.FFME
 
         public event EventHandler MediaStateChanged;
 
-        // The events below belong to decoding and playback, which this stand-in does not do; they
-        // exist so the application's handlers attach as they do to the real player.
-#pragma warning disable CS0067
         /// <summary>
-        /// Raised by the real player when playback reaches the end. The stand-in has no playback
-        /// clock, so position only moves by seeking and stepping, and this is never raised.
+        /// Raised when playback reaches the end.
         /// </summary>
         public event EventHandler MediaEnded;
 
+        // The events below belong to decoding, which this stand-in does not do; they exist so the
+        // application's handlers attach as they do to the real player.
+#pragma warning disable CS0067
         /// <summary>
         /// Raised by the real player when a source cannot be opened or decoded. The stand-in
         /// decodes nothing, so this is never raised.
@@ -250,7 +266,28 @@ namespace Unosquare.FFME
         private void SetState(MediaPlaybackState state)
         {
             IsPlaying = state == MediaPlaybackState.Play;
+            if (IsPlaying)
+            {
+                _lastTick = DateTime.UtcNow;
+                _clock.Start();
+            }
+            else
+            {
+                _clock.Stop();
+            }
             MediaState = state;
+        }
+
+        private void OnClockTick(object sender, EventArgs e)
+        {
+            DateTime now = DateTime.UtcNow;
+            Position += TimeSpan.FromTicks((long)((now - _lastTick).Ticks * SpeedRatio));
+            _lastTick = now;
+            if (Position >= NaturalDuration)
+            {
+                SetState(MediaPlaybackState.Pause);
+                MediaEnded?.Invoke(this, EventArgs.Empty);
+            }
         }
 
         private static void OnSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

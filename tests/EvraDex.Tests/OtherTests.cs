@@ -33,6 +33,8 @@ namespace EvraDex.Tests
             Assert.Equal("ba7816bf8f01cfea414140de5dae2223b00361a396177a9cb410ff61f20015ad", "abc".PasswordDecode());
             Assert.Equal("abc".PasswordDecode(), "abc".PasswordDecode());
             Assert.NotEqual("abd".PasswordDecode(), "abc".PasswordDecode());
+            Assert.Equal("", "".PasswordDecode());
+            Assert.Equal("", ((string)null).PasswordDecode());
         }
     }
 }
