@@ -785,7 +785,16 @@ namespace EvraDex
                     }
 
                     progress.Show();
-                    await ProcessExtenstion.RunAsync(process);
+                    try
+                    {
+                        await ProcessExtenstion.RunAsync(process);
+                    }
+                    catch (Exception ex)
+                    {
+                        // ffmpeg could not be started, so no output file exists and the check
+                        // below reports the failure.
+                        logger.Error("GenerateAVI", ex);
+                    }
 
                     // Success is judged only by the output file existing.
                     if (!File.Exists(save_file_name))

@@ -423,6 +423,13 @@ namespace EvraDex.Dialogs
             // The result is discarded. The call only makes a missing or non-numeric ComboBoxItem1
             // value throw before SETUP.ini is opened, so the file is not truncated in that case.
             Int32.Parse(this.OperationSetting_ComboBoxItem1.SelectedValue.ToString());
+            // A checked limit is padded to three digits, so 5 becomes "005". An unchecked limit
+            // writes "000", which the loader reads as disabled. A checked box with no selection
+            // throws here, before SETUP.ini is opened, and Save_Click reports it.
+            string steeringLimit = this.TextSetting_CheckBox3.IsChecked.Value ? this.TextSetting_ComboBoxItem3.SelectedValue.ToString().PadLeft(3, '0') : "000";
+            string brakeLimit = this.TextSetting_CheckBox1.IsChecked.Value ? this.TextSetting_ComboBoxItem1.SelectedValue.ToString().PadLeft(3, '0') : "000";
+            string accelLimit = this.TextSetting_CheckBox2.IsChecked.Value ? this.TextSetting_ComboBoxItem2.SelectedValue.ToString().PadLeft(3, '0') : "000";
+            string speedLimit = this.TextSetting_CheckBox4.IsChecked.Value ? this.TextSetting_ComboBoxItem4.SelectedValue.ToString().PadLeft(4, '0') : "0000";
 
             try
             {
@@ -436,13 +443,10 @@ namespace EvraDex.Dialogs
                     // For example, the 45-minute entry writes "0045", and any other state writes
                     // "0000".
                     writer.WriteLine("REC_STOP_TIMER=" + (OperationSetting_ComboBoxItem1.SelectedValue != null && OperationSetting_ComboBoxItem1.SelectedValue.ToString().Equals("0") && (OperationSetting_ComboBoxItem2.SelectedItem != null) ? (((ItemEx)OperationSetting_ComboBoxItem2.SelectedItem).Tag.ToString().PadLeft(4, '0')) : "0000"));
-                    // A checked limit is padded to three digits, so 5 becomes "005". An unchecked
-                    // limit writes "000", which the loader reads as disabled. A checked box with
-                    // no selection throws here, and that exception is caught below.
-                    writer.WriteLine("STEERING_LIMIT=" + (this.TextSetting_CheckBox3.IsChecked.Value ? this.TextSetting_ComboBoxItem3.SelectedValue.ToString().PadLeft(3, '0') : "000"));
-                    writer.WriteLine("BRAKE_LIMIT=" + (this.TextSetting_CheckBox1.IsChecked.Value ? this.TextSetting_ComboBoxItem1.SelectedValue.ToString().PadLeft(3, '0') : "000"));
-                    writer.WriteLine("ACCEL_LIMIT=" + (this.TextSetting_CheckBox2.IsChecked.Value ? this.TextSetting_ComboBoxItem2.SelectedValue.ToString().PadLeft(3, '0') : "000"));
-                    writer.WriteLine("SPEED_LIMIT=" + (this.TextSetting_CheckBox4.IsChecked.Value ? this.TextSetting_ComboBoxItem4.SelectedValue.ToString().PadLeft(4, '0') : "0000"));
+                    writer.WriteLine("STEERING_LIMIT=" + steeringLimit);
+                    writer.WriteLine("BRAKE_LIMIT=" + brakeLimit);
+                    writer.WriteLine("ACCEL_LIMIT=" + accelLimit);
+                    writer.WriteLine("SPEED_LIMIT=" + speedLimit);
                     // IDLING_LIMIT comes from the typed text. For example, "7" becomes "0007", and
                     // an empty box becomes "0000".
                     writer.WriteLine("IDLING_LIMIT=" + (this.TextSetting_CheckBox5.IsChecked.Value ? this.TextSetting_ComboBoxItem5.Text.PadLeft(4, '0') : "0000"));
@@ -479,7 +483,7 @@ namespace EvraDex.Dialogs
                 {
                     // The file keeps minute precision only. The seconds shown in the picker are
                     // dropped.
-                    writer.WriteLine(dateT.ToString("yyyy/MM/dd HH:mm"));
+                    writer.WriteLine(dateT.ToString("yyyy/MM/dd HH:mm", CultureInfo.InvariantCulture));
                 }
                 return true;
 

@@ -63,8 +63,9 @@ namespace EvraDex.Dialogs
         }
 
         /// <summary>
-        /// Returns true when there is an error. An empty entry, or a character that is neither a
-        /// letter nor a digit, counts as one. char.IsLetter also accepts non-Latin letters.
+        /// Returns true when there is an error. An empty entry, a length outside 8 to 16, or a
+        /// character that is neither a letter nor a digit counts as one. char.IsLetter also
+        /// accepts non-Latin letters.
         /// </summary>
         private bool Verification()
         {
@@ -74,6 +75,7 @@ namespace EvraDex.Dialogs
                 if (PasswordBox.Password.Length < 8 || PasswordBox.Password.Length > 16)
                 {
                     SetBorderBrush(PasswordBox, false);
+                    isError = true;
                 }
                 else
                 {

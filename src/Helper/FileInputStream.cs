@@ -67,9 +67,9 @@ namespace EvraDex.Helper
                 // We ignore the target buffer, we use our own buffer with every read.
                 try
                 {
-                    // Reads up to ReadBufferLength (16,384 bytes) whatever targetBufferLength is.
-                    // The copy below assumes the target can hold that many bytes.
-                    var bytesRead = BackingStream.Read(ReadBuffer, 0, ReadBuffer.Length);
+                    // Reads up to ReadBufferLength (16,384 bytes), and never more than the target
+                    // can hold.
+                    var bytesRead = BackingStream.Read(ReadBuffer, 0, Math.Min(ReadBuffer.Length, targetBufferLength));
 
                     // Copy the bytes read from the stream managed buffer into the target unmanaged buffer
                     if (bytesRead > 0)

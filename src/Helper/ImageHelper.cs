@@ -39,6 +39,7 @@ namespace EvraDex.Helper
             // Starts from transparent so any area left undrawn stays see-through.
             g.Clear(Color.Transparent);
             g.DrawImage(originImage, new System.Drawing.Rectangle(0, 0, width, height), new System.Drawing.Rectangle(0, 0, oriwidth, oriheight), GraphicsUnit.Pixel);
+            g.Dispose();
             return resizedbitmap;
         }
     }

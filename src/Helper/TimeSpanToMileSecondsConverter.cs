@@ -70,10 +70,11 @@ namespace EvraDex.Helper
         {
             var data = System.Convert.ToDouble(value);
             var scale = "b";
-            var normalizedData = 0d;
+            var normalizedData = data;
 
             // The thresholds are checked in rising order so the largest matching unit wins. For
-            // example, 1,536 becomes "1.50 kB" and 3,221,225,472 becomes "3.00 GB".
+            // example, 500 stays "500 b", 1,536 becomes "1.50 kB" and 3,221,225,472 becomes
+            // "3.00 GB".
             if (data >= 1024d)
             {
                 scale = "kB";
@@ -151,7 +152,7 @@ namespace EvraDex.Helper
             if (duration.TotalSeconds <= 0)
                 return "∞";
             else if (duration.TotalMinutes < 100)
-                return $"{System.Convert.ToInt64(duration.Minutes):00}:{System.Convert.ToInt64(duration.Seconds):00}";
+                return $"{System.Convert.ToInt64(Math.Floor(duration.TotalMinutes)):00}:{System.Convert.ToInt64(duration.Seconds):00}";
             else
                 return $"{System.Convert.ToInt64(Math.Floor(duration.TotalHours))}h {System.Convert.ToInt64(duration.Minutes)}m";
         }

@@ -10,9 +10,9 @@ namespace EvraDex.Models
     {
         static ILog logger = LogManager.GetLogger("ProcessExtenstion");
         /// <summary>
-        /// The task completes when the process exits. BeginOutputReadLine and BeginErrorReadLine
-        /// need redirected output and error streams, or they throw and the exception is only
-        /// logged.
+        /// The task completes when the process exits. When the process cannot be started, or the
+        /// output and error streams are not redirected, the exception is logged and faults the
+        /// task.
         /// </summary>
         public static Task RunAsync(this Process process)
         {
@@ -39,6 +39,7 @@ namespace EvraDex.Models
             catch (Exception ex) 
             {
                 logger.Error(ex.Message);
+                tcs.TrySetException(ex);
             }
             return tcs.Task;
         }

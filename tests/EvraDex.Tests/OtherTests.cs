@@ -28,6 +28,25 @@ namespace EvraDex.Tests
         }
 
         [Fact]
+        public async Task RunAsync_FailsWhenTheExecutableIsMissing()
+        {
+            var process = new Process
+            {
+                StartInfo = new ProcessStartInfo("/nonexistent/ffmpeg")
+                {
+                    UseShellExecute = false,
+                    RedirectStandardOutput = true,
+                    RedirectStandardError = true,
+                },
+            };
+
+            Task run = process.RunAsync();
+
+            Assert.Same(run, await Task.WhenAny(run, Task.Delay(10000)));
+            Assert.True(run.IsFaulted);
+        }
+
+        [Fact]
         public void PasswordDecode_IsTheSha256HexOfTheText()
         {
             Assert.Equal("ba7816bf8f01cfea414140de5dae2223b00361a396177a9cb410ff61f20015ad", "abc".PasswordDecode());
