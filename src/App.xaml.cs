@@ -60,7 +60,7 @@ namespace EvraDex
         /// <summary>
         /// Gets the main window of the Full-Screen mode
         /// </summary>
-        public FullScreen FullScreenWindow => App.Current.FullScreenWindow;
+        public FullScreen FullScreenWindow => Application.Current.Windows.OfType<FullScreen>().FirstOrDefault();
 
         /// <summary>
         /// Shorthand method to get the MainWindow's MediaElement control.
@@ -201,8 +201,8 @@ namespace EvraDex
             catch (Exception ex)
             {
             }
-            // Relies on tmp having been created during startup.
-            var files2 = Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory + "\\tmp");
+            // tmp is missing when startup shut down before creating it.
+            var files2 = Directory.Exists(AppDomain.CurrentDomain.BaseDirectory + "\\tmp") ? Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory + "\\tmp") : new string[0];
             foreach (string d in files2)
             {
                 try
@@ -458,6 +458,7 @@ namespace EvraDex
                         System.Drawing.Image img1 = null;
                         System.Drawing.Image img2 = null;
                         System.Drawing.Image img3 = null;
+                        bool saveFailed = false;
 
                         using (MemoryStream ms1 = new MemoryStream())
                         using (MemoryStream ms2 = new MemoryStream())
@@ -556,6 +557,7 @@ namespace EvraDex
                                         }
                                         catch (Exception ex)
                                         {
+                                            saveFailed = true;
                                         }
                                     }
                                 }
@@ -586,15 +588,15 @@ namespace EvraDex
                                         }
                                         catch (Exception ex)
                                         {
+                                            saveFailed = true;
                                         }
                                     }
                                 }
 
                         }
 
-                        // Reports success whenever at least one frame file was loaded. Exceptions
-                        // from bmp.Save are swallowed above and do not change this message.
-                        if (img1 == null && img2 == null && img3 == null)
+                        // Reports success only when a frame was loaded and the picture was saved.
+                        if (saveFailed || img1 == null && img2 == null && img3 == null)
                         {
                             System.Windows.MessageBox.Show("保存できませんでした");
                         }

@@ -166,11 +166,10 @@ namespace EvraDex
             {
                 Console.WriteLine(e.WebErrorStatus);
             }
-            // Each completed navigation releases the five-second wait in LoadGoogleMap. The count
-            // is then reset to one so that the next navigation has to signal again.
+            // Each completed navigation releases the five-second wait in LoadGoogleMap, which sets
+            // the count back to one once it has seen the signal, so that the next navigation has
+            // to signal again.
             condition.Signal();
-            Thread.Sleep(1);
-            condition.Reset();
         }
         #endregion
 
@@ -184,7 +183,7 @@ namespace EvraDex
         public async void LoadGoogleMap()
         {
             string result = "";
-            sURL = sURL.ToLower().Replace("\\", "/").Replace("c:/", "file://127.0.0.1/c$/").Replace("d:/", "file://127.0.0.1/d$/");
+            sURL = sURL.ToLower().Replace("\\", "/");
             webGoogleMap.Source = new Uri(sURL);
             webGoogleMap.NavigationCompleted += WebGoogleMap_NavigationCompleted;
             await Task.Run(() =>
@@ -194,6 +193,7 @@ namespace EvraDex
                 // the Dispatcher.
                 if (condition.Wait(5000))
                 {
+                    condition.Reset();
                     result = "ok";
                     this.Dispatcher.Invoke(() =>
                     {
@@ -227,7 +227,7 @@ namespace EvraDex
                         {
                             var item = _gNSSPackets[i];
                             var speedUnit = Properties.Settings.Default.SystemSetting_ComboBoxItem1;
-                            var Speed = speedUnit == 0 ? (int)(item.SPCNT.SpcntNum * 2 * 3600 / 637 / item.ID3.id3)
+                            var Speed = speedUnit == 0 ? (item.ID3.id3 == 0 ? 0 : (int)(item.SPCNT.SpcntNum * 2 * 3600 / 637 / item.ID3.id3))
                                                         : (int)item.RMC.Speed;
 
                             string script = string.Format("addLocation({0}, {1});", _gNSSPackets[i].RMC.Latitude, _gNSSPackets[i].RMC.Longitude);
@@ -368,13 +368,14 @@ namespace EvraDex
         {
             var appTemp = Application.Current.MainWindow;
             // The report becomes the main window for the duration of printing. The previous main
-            // window is restored afterwards, even when printing fails and the catch swallows the
+            // window is restored afterwards, even when printing fails and the catch reports the
             // error.
             Application.Current.MainWindow = this;
             PrintDialog printDialog = new PrintDialog();
 
             if (printDialog.ShowDialog() == true)
             {
+                PrintWindow.PrintKYTReport printWindow = null;
                 try
                 {
                     var point = webGoogleMap.PointToScreen(new System.Windows.Point(0, 0));
@@ -394,12 +395,13 @@ namespace EvraDex
                     var localtionSlight = SlightPannel.PointToScreen(new System.Windows.Point(0, 0));
                     var windowLocationSlight = new Point((int)localtionSlight.X, (int)localtionSlight.Y);
                     var sizeSlight = new Size((int)SlightPannel.ActualWidth, (int)SlightPannel.ActualHeight);
-                    using (var g = Graphics.FromImage(new Bitmap((int)SlightPannel.ActualWidth, (int)SlightPannel.ActualHeight)))
+                    using (var slightBitmap = new Bitmap((int)SlightPannel.ActualWidth, (int)SlightPannel.ActualHeight))
+                    using (var g = Graphics.FromImage(slightBitmap))
                     {
                         g.CopyFromScreen(windowLocationSlight, Point.Empty, sizeSlight);
                     }
 
-                    PrintWindow.PrintKYTReport printWindow = new PrintWindow.PrintKYTReport(LeftImageSource, SpeedChartImageSource, txtUser.Text, txtMemo1.Text, txtMemo2.Text, txtMemo3.Text, bitmap, item);
+                    printWindow = new PrintWindow.PrintKYTReport(LeftImageSource, SpeedChartImageSource, txtUser.Text, txtMemo1.Text, txtMemo2.Text, txtMemo3.Text, bitmap, item);
 
 
                     #region show print screen
@@ -414,7 +416,11 @@ namespace EvraDex
                     #endregion
                     printWindow.Close();
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    printWindow?.Close();
+                    MessageBox.Show(ex.Message);
+                }
             }
             Application.Current.MainWindow = appTemp;
         }

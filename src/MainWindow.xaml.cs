@@ -397,12 +397,10 @@ namespace EvraDex
             else
                 Console.WriteLine(e.WebErrorStatus);
 
-            // Signal takes the count from 1 to 0 and releases the wait in LoadGoogleMap. Reset
-            // sets it back to 1, so the next load waits for its own navigation. A Signal while the
-            // count is already 0 throws.
+            // Signal takes the count from 1 to 0 and releases the wait in LoadGoogleMap. The wait
+            // sets it back to 1 once it has seen the signal, so the next load waits for its own
+            // navigation. A Signal while the count is already 0 throws.
             condition.Signal();
-            System.Threading.Thread.Sleep(1);
-            condition.Reset();
         }
 
         private void DtpStartTime_ValueChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
@@ -477,8 +475,8 @@ namespace EvraDex
 
         /// <summary>
         /// Copies A, B and C independently into dir_path under their own names. A missing or empty
-        /// path fails only that copy, since FileInfo rejects it, and is written to the console; the
-        /// method itself never throws.
+        /// path fails only that copy, since FileInfo rejects it, and is written to the console. Any
+        /// other copy error is thrown to the caller.
         /// </summary>
         private async Task CopyFile(SelectedFiles selectedFile, string dir_path)
         {
@@ -486,7 +484,7 @@ namespace EvraDex
             {
                 await CopyFileAsync(selectedFile.APath, dir_path + "/" + new FileInfo(selectedFile.APath).Name);
             }
-            catch
+            catch when (string.IsNullOrEmpty(selectedFile.APath))
             {
                 Console.Write("CopyError");
             }
@@ -495,7 +493,7 @@ namespace EvraDex
             {
                 await CopyFileAsync(selectedFile.BPath, dir_path + "/" + new FileInfo(selectedFile.BPath).Name);
             }
-            catch
+            catch when (string.IsNullOrEmpty(selectedFile.BPath))
             {
                 Console.Write("CopyError");
             }
@@ -504,7 +502,7 @@ namespace EvraDex
             {
                 await CopyFileAsync(selectedFile.CPath, dir_path + "/" + new FileInfo(selectedFile.CPath).Name);
             }
-            catch
+            catch when (string.IsNullOrEmpty(selectedFile.CPath))
             {
                 Console.Write("CopyError");
             }
@@ -655,7 +653,7 @@ namespace EvraDex
                         // parked as "S@V" meanwhile, so "xSAVyA" becomes "xSAVy". The two-channel
                         // branches replace "A" with "B" or "C" instead.
                         string name = baseName.Replace("SAV", "S@V").Replace("A", "").Replace("S@V", "SAV");
-                        if (File.Exists(directory_name + name + ".avi") &&
+                        if (File.Exists(directory_name + name + (_isFishEyeCali ? "_CAL" : "") + ".avi") &&
                             MessageBox.Show("上書き確認メッセージが表示されるようにして下さい", "", MessageBoxButton.OKCancel) == MessageBoxResult.Cancel)
                         {
                             _isAVIRunning = false;
@@ -687,7 +685,7 @@ namespace EvraDex
                     else if (!string.IsNullOrEmpty(item.APath) && !string.IsNullOrEmpty(item.BPath) && App.Current.PlayerIndex == 0)
                     {
                         string name = baseName.Replace("SAV", "S@V").Replace("A", "B").Replace("S@V", "SAV");
-                        if (File.Exists(directory_name + name + ".avi") &&
+                        if (File.Exists(directory_name + name + (_isFishEyeCali ? "_CAL" : "") + ".avi") &&
                             MessageBox.Show("上書き確認メッセージが表示されるようにして下さい", "", MessageBoxButton.OKCancel) == MessageBoxResult.Cancel)
                         {
                             _isAVIRunning = false;
@@ -728,7 +726,7 @@ namespace EvraDex
                     }
                     else if (!string.IsNullOrEmpty(item.APath) && (App.Current.PlayerIndex == 1 || App.Current.PlayerIndex == 0))
                     {
-                        if (File.Exists(directory_name + baseName + ".avi") &&
+                        if (File.Exists(directory_name + baseName + (_isFishEyeCali ? "_CAL" : "") + ".avi") &&
                             MessageBox.Show("上書き確認メッセージが表示されるようにして下さい", "", MessageBoxButton.OKCancel) == MessageBoxResult.Cancel)
                         {
                             _isAVIRunning = false;
@@ -870,9 +868,6 @@ namespace EvraDex
                                 // copies use async stream I/O.
                                 await Dispatcher.Invoke<Task>(() => CopyFile(selectedFile, dialog.SelectedPath));
                                 nowRow++;
-                                // failed is cleared after each copied entry, so the success
-                                // message reflects only the last entry.
-                                failed = false;
                             }
                             catch (Exception ex)
                             {
@@ -959,9 +954,10 @@ namespace EvraDex
         {
             if (IsInternetAvailable())
             {
-                sURL = sURL.ToLower().Replace("\\", "/").Replace("c:/", "file://127.0.0.1/c$/").Replace("d:/", "file://127.0.0.1/d$/");
+                sURL = sURL.ToLower().Replace("\\", "/");
                 webGoogleMap.Source = new Uri(sURL);
-                await Task.Run(() => condition.Wait(50000));
+                if (await Task.Run(() => condition.Wait(50000)))
+                    condition.Reset();
                 _load_google_map_flag = true;
             }
         }
@@ -1039,9 +1035,9 @@ namespace EvraDex
 
             DrivingDiagnosis diagnosis = new DrivingDiagnosis(files,
                 dtpStartDT.Text + " " + dtpStartTime.Text + "~" + dtpEndDT.Text + " " + dtpEndTime.Text);
-            diagnosis.ShowDialog();
             diagnosis.Owner = this;
             diagnosis.Closed += Settings_Closed2;
+            diagnosis.ShowDialog();
         }
 
         private void Settings_Closed2(object sender, EventArgs e)
@@ -1561,26 +1557,25 @@ namespace EvraDex
         {
             if (Media01 != null && App.Current.currentVideoA != null)
             {
-                // Position.Seconds is the seconds part of the position (0–59). It serves as the
-                // packet index, one packet per second. Once it reaches the packet count, this tick
-                // draws nothing.
-                if (Media01.Position.Seconds >= App.Current.currentVideoA.Packets.Count)
+                // The whole seconds of the position serve as the packet index, one packet per
+                // second. Once they reach the packet count, this tick draws nothing.
+                if ((int)Media01.Position.TotalSeconds >= App.Current.currentVideoA.Packets.Count)
                     return;
 
                 GNSSPacket previtem = null;
                 // At second 0 there is no earlier packet, so the current one stands in as
                 // previtem. Its coordinates then equal item's, and the map step below is skipped.
-                if (Media01.Position.Seconds > 0)
-                    previtem = App.Current.currentVideoA.Packets.OrderBy(x => x.Position).ToList()[Media01.Position.Seconds - 1];
+                if ((int)Media01.Position.TotalSeconds > 0)
+                    previtem = App.Current.currentVideoA.Packets.OrderBy(x => x.Position).ToList()[(int)Media01.Position.TotalSeconds - 1];
                 else
-                    previtem = App.Current.currentVideoA.Packets.OrderBy(x => x.Position).ToList()[Media01.Position.Seconds];
+                    previtem = App.Current.currentVideoA.Packets.OrderBy(x => x.Position).ToList()[(int)Media01.Position.TotalSeconds];
 
-                GNSSPacket item = App.Current.currentVideoA.Packets.OrderBy(x => x.Position).ToList()[Media01.Position.Seconds];
+                GNSSPacket item = App.Current.currentVideoA.Packets.OrderBy(x => x.Position).ToList()[(int)Media01.Position.TotalSeconds];
                 // True only in the first half of each second. At 12.3 s, 12.3 − 0.5 = 11.8 is
                 // below 12, so it is true; at 12.7 s, 12.2 ≥ 12, so it is false. With the 500 ms
                 // timer the ticks alternate between the first-half fields (SpcntNum, PinBrake, the
                 // map step) and the second-half fields (SpcntNum1, PinBrake1).
-                first5ms = !(Media01.Position.TotalSeconds - 0.5 >= Media01.Position.Seconds);
+                first5ms = !(Media01.Position.TotalSeconds - 0.5 >= (int)Media01.Position.TotalSeconds);
 
                 if (first5ms)
                 {

@@ -33,6 +33,7 @@ namespace EvraDex.Controls
             catch(Exception ex)
             {
                 Console.WriteLine("PositionSlider_DragCompleted:" + ex.Message);
+                dragStarted = false;
             }
             
         }

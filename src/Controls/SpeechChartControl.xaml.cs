@@ -163,7 +163,7 @@ namespace EvraDex.Controls
         /// </summary>
         private void Button_Click(object sender, RoutedEventArgs e)
         {
-            if (TimeLine.Maximum - TimeLine.Minimum > 0 && TimeLine.Maximum < 60)
+            if (TimeLine.Maximum - TimeLine.Minimum > 0 && TimeLine.Maximum - TimeLine.Minimum < 60)
             {
                 if (TimeLine.Maximum <= 57.5)
                 {
