@@ -2172,9 +2172,11 @@ namespace EvraDex
             if (checkBox == null)
                 return;
 
-            int maxID = ViewModel.SelectedFile.SelectedFiles.Where(x => x.IsCheck).Max(x => x.ID);
-            int minID = ViewModel.SelectedFile.SelectedFiles.Where(x => x.IsCheck).Min(x => x.ID);
+            // Checked is raised before the binding writes IsCheck back, so the clicked row is not
+            // yet counted. With no other row checked, the range is the clicked row alone.
             int ID = (int)checkBox.Tag;
+            int maxID = ViewModel.SelectedFile.SelectedFiles.Where(x => x.IsCheck).Select(x => x.ID).DefaultIfEmpty(ID).Max();
+            int minID = ViewModel.SelectedFile.SelectedFiles.Where(x => x.IsCheck).Select(x => x.ID).DefaultIfEmpty(ID).Min();
 
             if (ID < minID)
             {
