@@ -50,7 +50,7 @@ namespace EvraDex
         /// </summary>
         public static App Current => Application.Current as App;
 
-        public bool isLauch;
+        public bool isLaunched;
 
         /// <summary>
         /// Gets the main window.
@@ -130,7 +130,7 @@ namespace EvraDex
             // The main window is created only after base.OnStartup and the logging and
             // error-reporting setup.
             Application.Current.MainWindow = new MainWindow();
-            isLauch = true;
+            isLaunched = true;
             // A non-empty stored password hides the main window and shows StartPassword instead.
             if ((EvraDex.Properties.Settings.Default.OpenPasswordSetting_PasswordBox != ""))
             {

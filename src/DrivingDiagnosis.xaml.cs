@@ -89,10 +89,10 @@ namespace EvraDex
             _viewModel.EVENT4 = events[3];
             _viewModel.Score1 = Math.Max(0, 100 - 5 * events.Sum());
             _viewModel.Score2 = speeds.Count == 0 ? 100 : 100 - (int)Math.Round(100d * idle / speeds.Count);
-            _viewModel.Scroe3 = (_viewModel.Score1 + _viewModel.Score2) / 2;
+            _viewModel.Score3 = (_viewModel.Score1 + _viewModel.Score2) / 2;
             _viewModel.SecurityRecord = $"{_viewModel.Score1}点";
             _viewModel.EchoRecord = $"{_viewModel.Score2}点";
-            _viewModel.TotalRecord = $"{_viewModel.Scroe3}点";
+            _viewModel.TotalRecord = $"{_viewModel.Score3}点";
             _viewModel.CarNo = packets.Count > 0 ? packets.Last().ID2.id2 : string.Empty;
 
             // The view model raises no change notifications, so the bindings are refreshed by

@@ -48,7 +48,7 @@ namespace EvraDex
         public KYTReport(System.Drawing.Bitmap leftImage, PngBitmapEncoder GoogleImage, PngBitmapEncoder SpeedChartImage, List<GNSSPacket> gNSSPackets, string screenshotImage, String carNo, int index = 0)
         {
             InitializeComponent();
-            _cardNo = carNo;
+            _carNo = carNo;
             _gNSSPackets = gNSSPackets;
             _index = index;
             // The fields must be assigned before Init, because Init reads _gNSSPackets and _index.
@@ -59,7 +59,7 @@ namespace EvraDex
         private ImageSource LeftImageSource { get; set; }
         private ImageSource SpeedChartImageSource { get; set; }
         string sURL = (System.Environment.CurrentDirectory + "/GoogleMap/map.html");
-        string _cardNo = string.Empty;
+        string _carNo = string.Empty;
         List<GNSSPacket> _gNSSPackets = new List<GNSSPacket>();
 
         GNSSPacket item = new GNSSPacket();
@@ -392,8 +392,8 @@ namespace EvraDex
                         g.CopyFromScreen(windowLocation, Point.Empty, sizeMap);
                     }
 
-                    var localtionSlight = SlightPannel.PointToScreen(new System.Windows.Point(0, 0));
-                    var windowLocationSlight = new Point((int)localtionSlight.X, (int)localtionSlight.Y);
+                    var locationSlight = SlightPannel.PointToScreen(new System.Windows.Point(0, 0));
+                    var windowLocationSlight = new Point((int)locationSlight.X, (int)locationSlight.Y);
                     var sizeSlight = new Size((int)SlightPannel.ActualWidth, (int)SlightPannel.ActualHeight);
                     using (var slightBitmap = new Bitmap((int)SlightPannel.ActualWidth, (int)SlightPannel.ActualHeight))
                     using (var g = Graphics.FromImage(slightBitmap))
@@ -436,7 +436,7 @@ namespace EvraDex
             sFileDialog.AddExtension = true;
             // The suggested file name is the car number followed by the current date in yyyyMMdd
             // form. An empty car number leaves the name starting with "_".
-            sFileDialog.FileName = _cardNo + "_" + DateTime.Now.ToString("yyyyMMdd") + ".pdf";
+            sFileDialog.FileName = _carNo + "_" + DateTime.Now.ToString("yyyyMMdd") + ".pdf";
             sFileDialog.DefaultExt = ".pdf";
             sFileDialog.Filter = "PDF (*.pdf)|*.pdf";
 

@@ -1533,7 +1533,7 @@ namespace EvraDex
                             ViewModel.SpeedChart.Data2.Add(new DataPoint(new TimeSpan(0, 0, minutes, seconds, 975).TotalSeconds, item.FB.ToList()[4].VeloFB / 4096d));
                             ViewModel.SpeedChart.Data3.Add(new DataPoint(new TimeSpan(0, 0, minutes, seconds, 975).TotalSeconds, item.LR.ToList()[4].VeloLR / 4096d));
                             ViewModel.SpeedChart.Data4.Add(new DataPoint(new TimeSpan(0, 0, minutes, seconds, 975).TotalSeconds, item.UD.ToList()[4].VeloUD / 4096d));
-                            ViewModel.SpeedChart.Postion = play_seconds;
+                            ViewModel.SpeedChart.Position = play_seconds;
                             play_seconds++;
                         }
                         catch (Exception ex)
@@ -1878,7 +1878,7 @@ namespace EvraDex
             if (!is_media_01_full_open && Media01.Source != null)
             {
                 FullScreen fullScreen = new FullScreen(Media01, _isFishEyeCali) { Owner = this };
-                fullScreen.Closed += Full_mdeia01_Close;
+                fullScreen.Closed += Full_media01_Close;
                 fullScreen.Show();
                 is_media_01_full_open = true;
             }
@@ -1889,7 +1889,7 @@ namespace EvraDex
             if (!is_media_02_full_open && Media02.Source != null)
             {
                 FullScreen fullScreen = new FullScreen(Media02, false);
-                fullScreen.Closed += Full_mdeia02_Close;
+                fullScreen.Closed += Full_media02_Close;
                 fullScreen.Owner = this;
                 fullScreen.Show();
                 is_media_02_full_open = true;
@@ -1901,26 +1901,26 @@ namespace EvraDex
             if (!is_media_03_full_open && Media03.Source != null)
             {
                 FullScreen fullScreen = new FullScreen(Media03, false);
-                fullScreen.Closed += Full_mdeia03_Close;
+                fullScreen.Closed += Full_media03_Close;
                 fullScreen.Owner = this;
                 fullScreen.Show();
                 is_media_03_full_open = true;
             }
         }
 
-        private void Full_mdeia01_Close(object sender, EventArgs e)
+        private void Full_media01_Close(object sender, EventArgs e)
         {
             is_media_01_full_open = false;
             Activate();
         }
 
-        private void Full_mdeia02_Close(object sender, EventArgs e)
+        private void Full_media02_Close(object sender, EventArgs e)
         {
             is_media_02_full_open = false;
             Activate();
         }
 
-        private void Full_mdeia03_Close(object sender, EventArgs e)
+        private void Full_media03_Close(object sender, EventArgs e)
         {
             is_media_03_full_open = false;
         }
@@ -2131,12 +2131,12 @@ namespace EvraDex
         }
 
         /// <summary>
-        /// When isLauch is set, closing asks first: Yes shuts the whole application down, No
+        /// When isLaunched is set, closing asks first: Yes shuts the whole application down, No
         /// cancels. Otherwise the window closes without asking.
         /// </summary>
         private void Window_Closing(object sender, CancelEventArgs e)
         {
-            if (App.Current.isLauch)
+            if (App.Current.isLaunched)
             {
                 if (MessageBox.Show(Properties.Resources.AlertCloseWindow, Properties.Resources.TipWindowTitle, MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                 {

@@ -26,13 +26,13 @@ namespace EvraDex.PrintWindow
         /// _item replaces the default packet before Init runs, because Init reads its PIN flags. A
         /// null _item or PIN throws there, and a null bitmap throws in ImageLoad.
         /// </summary>
-        public KYTReportControll(ImageSource leftImage, ImageSource speedChartImage, string userName, string memo1, string memo2, string momo3, System.Drawing.Bitmap bitmap, GNSSPacket _item)
+        public KYTReportControll(ImageSource leftImage, ImageSource speedChartImage, string userName, string memo1, string memo2, string memo3, System.Drawing.Bitmap bitmap, GNSSPacket _item)
         {
             InitializeComponent();
             item = _item;
             Init();
             ImageLoad(leftImage, speedChartImage, bitmap);
-            SetText(userName, memo1, memo2, momo3);
+            SetText(userName, memo1, memo2, memo3);
         }
 
         private void SetText(string userName, string memo1, string memo2, string memo3)

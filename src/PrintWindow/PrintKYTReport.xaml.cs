@@ -20,7 +20,7 @@ namespace EvraDex.PrintWindow
     {
         string sURL = AppDomain.CurrentDomain.BaseDirectory + @"GoogleMap/map.html";
         GNSSPacket item = new GNSSPacket();
-        public PrintKYTReport(ImageSource leftImage, ImageSource speedChartImage,string userName,string memo1,string memo2,string momo3,System.Drawing.Bitmap bitmap, GNSSPacket _item)
+        public PrintKYTReport(ImageSource leftImage, ImageSource speedChartImage,string userName,string memo1,string memo2,string memo3,System.Drawing.Bitmap bitmap, GNSSPacket _item)
         {
             InitializeComponent();
             // Init reads item.PIN, so the field must be set before Init runs; a null _item makes
@@ -28,7 +28,7 @@ namespace EvraDex.PrintWindow
             item = _item;
             Init();
             ImageLoad(leftImage,speedChartImage, bitmap);
-            SetText(userName, memo1, memo2, momo3);
+            SetText(userName, memo1, memo2, memo3);
 
         }
 

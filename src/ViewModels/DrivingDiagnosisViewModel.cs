@@ -16,7 +16,7 @@ namespace EvraDex.ViewModels
         public string UserName { get; set; }
         public int Score1 { get; set; }
         public int Score2 { get; set; }
-        public int Scroe3 { get; set; }
+        public int Score3 { get; set; }
         public string RecordTime { get; set; }
         public string Trip { get; set; }
         public string Maxsp { get; set; }

@@ -15,7 +15,7 @@ namespace EvraDex.ViewModels
         private ObservableCollection<DataPoint> _data3;
         private ObservableCollection<DataPoint> _data4;
         private int _speed;
-        private int _postion;
+        private int _position;
 
 
         internal SpeedChartViewModel(RootViewModel root) : base(root)
@@ -69,13 +69,13 @@ namespace EvraDex.ViewModels
         /// The notified name must match the property name exactly, spelling included, or bindings
         /// to it stop updating.
         /// </summary>
-        public int Postion
+        public int Position
         {
-            get => _postion;
+            get => _position;
             set
             {
-                _postion = value;
-                base.NotifyPropertyChanged("Postion");
+                _position = value;
+                base.NotifyPropertyChanged("Position");
             }
         }
 
