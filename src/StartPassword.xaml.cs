@@ -30,13 +30,13 @@ namespace EvraDex
         }
 
         /// <summary>true => normal, false => error (red border, ✕ button and message)</summary>
-        private void SetBorderBrush(bool flag)
+        private void SetBorderBrush(bool isValid)
         {
             // The layout is Border > DockPanel > PasswordBox, as in AdminPassword.
             var border = (Border)((DockPanel)PasswordBox.Parent).Parent;
-            border.BorderBrush = flag ? Brushes.White : new SolidColorBrush((Color)ColorConverter.ConvertFromString("#FFCE4949"));
-            PasswordErrorButton.Visibility = flag ? Visibility.Hidden : Visibility.Visible;
-            PasswordErrorMessage.Visibility = flag ? Visibility.Hidden : Visibility.Visible;
+            border.BorderBrush = isValid ? Brushes.White : new SolidColorBrush((Color)ColorConverter.ConvertFromString("#FFCE4949"));
+            PasswordErrorButton.Visibility = isValid ? Visibility.Hidden : Visibility.Visible;
+            PasswordErrorMessage.Visibility = isValid ? Visibility.Hidden : Visibility.Visible;
         }
 
         /// <summary>

@@ -349,8 +349,8 @@ namespace EvraDex.Dialogs
             }
             else
             {
-                var timestr = Properties.Settings.Default.DateTimeSetting_DateTimePicker1;
-                DateTimeSetting_DateTimePicker1.Value = timestr == default(DateTime) ? DateTime.Now : timestr;
+                var savedTime = Properties.Settings.Default.DateTimeSetting_DateTimePicker1;
+                DateTimeSetting_DateTimePicker1.Value = savedTime == default(DateTime) ? DateTime.Now : savedTime;
             }
         }
         private void Close_Click(object sender, RoutedEventArgs e)
@@ -360,21 +360,21 @@ namespace EvraDex.Dialogs
 
         private void Save_Click(object sender, RoutedEventArgs e)
         {
-            bool flag = false;
+            bool saved = false;
             try
             {
                 // Index 2 is the DateTime tab. Save writes only the file for the tab currently
                 // shown: TIMESET.ini for the clock, SETUP.ini for every other tab.
                 if (tabAction.SelectedIndex == 2)
                 {
-                    flag = SaveDateTimeSettings();
+                    saved = SaveDateTimeSettings();
                 }
                 else
                 {
-                    flag = SaveTextSettings();
+                    saved = SaveTextSettings();
                 }
 
-                if (flag)
+                if (saved)
                 {
                     MessageBox.Show(Properties.Resources.Success);
                     this.Close();
@@ -538,7 +538,7 @@ namespace EvraDex.Dialogs
             }
         }
 
-        private void OperationSetting_TextBox2_PreviewTextInput(object sender, TextCompositionEventArgs e)
+        private void TextSetting_ComboBoxItem5_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
             // Non-numeric value
             var regex = new Regex("[^0-9]+");

@@ -79,23 +79,23 @@ namespace EvraDex.Dialogs
         /// </summary>
         private void Save_Click(object sender, RoutedEventArgs e)
         {
-            bool flag3 = true;
+            bool hasError = true;
             error_message = string.Empty;
             try
             {
                 switch (Tab.SelectedIndex)
                 {
                     case 1:
-                        flag3 = SaveOpenPasswordSettings();
+                        hasError = SaveOpenPasswordSettings();
                         break;
                     case 0:
-                        flag3 = SaveAdministratorSettings();
+                        hasError = SaveAdministratorSettings();
                         break;
                     case 2:
-                        flag3 = SaveSystemSettings();
+                        hasError = SaveSystemSettings();
                         break;
                 }
-                if (flag3)
+                if (hasError)
                 {
                     if (!string.IsNullOrEmpty(error_message))
                     {
@@ -126,18 +126,18 @@ namespace EvraDex.Dialogs
         }
         private bool SaveOpenPasswordSettings()
         {
-            bool flag3 = false;
-            bool flag = PasswordBox1Verification(PasswordBox1,0);
-            bool flag2 = PasswordBox2Verification(PasswordBox2);
-            bool flag4 = PasswordBox3Verification(PasswordBox3, PasswordBox2);
-            if (flag | flag2 | flag4)
+            bool hasError = false;
+            bool oldPasswordWrong = PasswordBox1Verification(PasswordBox1,0);
+            bool newPasswordInvalid = PasswordBox2Verification(PasswordBox2);
+            bool confirmationDiffers = PasswordBox3Verification(PasswordBox3, PasswordBox2);
+            if (oldPasswordWrong | newPasswordInvalid | confirmationDiffers)
             {
-                if (flag)
+                if (oldPasswordWrong)
                 {
                     PasswordBox1.Focus();
                     error_message = FindResource("OldPasswordIncorrect")?.ToString();
                 }
-                else if (flag2)
+                else if (newPasswordInvalid)
                 {
                     PasswordBox2.Focus();
                 }
@@ -145,7 +145,7 @@ namespace EvraDex.Dialogs
                 {
                     PasswordBox3.Focus();
                 }
-                flag3 = true;
+                hasError = true;
             }
             else
             {
@@ -157,22 +157,22 @@ namespace EvraDex.Dialogs
                 PasswordBox2.Password = null;
                 PasswordBox3.Password = null;
             }
-            return flag3;
+            return hasError;
         }
         private bool SaveAdministratorSettings()
         {
-            bool flag3 = false;
-            bool flag = PasswordBox1Verification(PasswordBox4, 1);
-            bool flag2 = PasswordBox2Verification(PasswordBox5);
-            bool flag4 = PasswordBox3Verification(PasswordBox6, PasswordBox5);
-            if ((flag | flag2 | flag4))
+            bool hasError = false;
+            bool oldPasswordWrong = PasswordBox1Verification(PasswordBox4, 1);
+            bool newPasswordInvalid = PasswordBox2Verification(PasswordBox5);
+            bool confirmationDiffers = PasswordBox3Verification(PasswordBox6, PasswordBox5);
+            if ((oldPasswordWrong | newPasswordInvalid | confirmationDiffers))
             {
-                if (flag)
+                if (oldPasswordWrong)
                 {
                     PasswordBox4.Focus();
                     error_message = FindResource("OldPasswordIncorrect")?.ToString();
                 }
-                else if (flag2)
+                else if (newPasswordInvalid)
                 {
                     PasswordBox5.Focus();
                 }
@@ -180,7 +180,7 @@ namespace EvraDex.Dialogs
                 {
                     PasswordBox6.Focus();
                 }
-                flag3 = true;
+                hasError = true;
             }
             else
             {
@@ -189,7 +189,7 @@ namespace EvraDex.Dialogs
                 PasswordBox5.Password = null;
                 PasswordBox6.Password = null;
             }
-            return flag3;
+            return hasError;
         }
         private bool SaveSystemSettings()
         {
@@ -218,23 +218,23 @@ namespace EvraDex.Dialogs
         /// </summary>
         private bool PasswordBox1Verification(PasswordBox box, int tabIndex)
         {
-            bool flag2 = false;
+            bool hasError = false;
             SetBorderBrush(box);
-            string text = ((tabIndex == 0) ? Properties.Settings.Default.OpenPasswordSetting_PasswordBox : Properties.Settings.Default.AdministratorSetting_PasswordBox);
+            string storedPassword = ((tabIndex == 0) ? Properties.Settings.Default.OpenPasswordSetting_PasswordBox : Properties.Settings.Default.AdministratorSetting_PasswordBox);
             // The entry goes through PasswordDecode before comparing. Save stores the new password
             // through the same call, so both sides have the same form.
-            if (!string.IsNullOrEmpty(box.Password) && !string.IsNullOrEmpty(text) && box.Password.PasswordDecode() != text)
+            if (!string.IsNullOrEmpty(box.Password) && !string.IsNullOrEmpty(storedPassword) && box.Password.PasswordDecode() != storedPassword)
             {
-                flag2 = true;
+                hasError = true;
                 SetBorderBrush(box, false);
             }
             // An empty entry is flagged while a password is stored, but without a red border. That
             // way, a box the user hasn't touched yet isn't marked.
-            if (string.IsNullOrEmpty(box.Password) && !string.IsNullOrEmpty(text))
+            if (string.IsNullOrEmpty(box.Password) && !string.IsNullOrEmpty(storedPassword))
             {
-                flag2 = true;
+                hasError = true;
             }
-            return flag2;
+            return hasError;
         }
         private void PasswordBox2_LostFocus(object sender, RoutedEventArgs e)
         {
@@ -255,13 +255,13 @@ namespace EvraDex.Dialogs
         /// </summary>
         private bool PasswordBox2Verification(PasswordBox box)
         {
-            bool flag2 = false;
+            bool hasError = false;
             SetBorderBrush(box);
             if (!string.IsNullOrEmpty(box.Password))
             {
                 if (box.Password.Length < 8 || box.Password.Length > 16)
                 {
-                    flag2 = true;
+                    hasError = true;
                     SetBorderBrush(box, false);
                 }
                 else
@@ -270,14 +270,14 @@ namespace EvraDex.Dialogs
                     {
                         if (!char.IsDigit(c) && !char.IsLetter(c))
                         {
-                            flag2 = true;
+                            hasError = true;
                             SetBorderBrush(box, false);
                             break;
                         }
                     }
                 }
             }
-            return flag2;
+            return hasError;
         }
         private void PasswordBox3_LostFocus(object sender, RoutedEventArgs e)
         {
@@ -298,21 +298,21 @@ namespace EvraDex.Dialogs
         /// </summary>
         private bool PasswordBox3Verification(PasswordBox box, PasswordBox box1)
         {
-            bool flag2 = false;
+            bool hasError = false;
             if (!string.IsNullOrEmpty(box1.Password) && !string.IsNullOrEmpty(box.Password) && box1.Password != box.Password)
             {
-                flag2 = true;
+                hasError = true;
                 SetBorderBrush(box, false);
             }
             else
             {
                 if (box.Password != box1.Password)
                 {
-                    flag2 = true;
+                    hasError = true;
                 }
                 SetBorderBrush(box);
             }
-            return flag2;
+            return hasError;
         }
         /// <summary>
         /// When a box gains focus, the other two boxes of the current tab are revalidated. The
@@ -357,16 +357,16 @@ namespace EvraDex.Dialogs
             }
         }
         /// <summary>
-        /// Marks the box as normal (flag true) or in error. Its button and message share the
+        /// Marks the box as normal (isValid true) or in error. Its button and message share the
         /// box's number, so PasswordBox4 pairs with PasswordErrorButton4 and PasswordErrorMessage4.
         /// </summary>
-        private void SetBorderBrush(PasswordBox sender, bool flag = true)
+        private void SetBorderBrush(PasswordBox sender, bool isValid = true)
         {
             DependencyObject border = ((DockPanel)sender.Parent).Parent;
             string number = sender.Name.Substring("PasswordBox".Length);
             Button errorButton = (Button)FindName("PasswordErrorButton" + number);
             Label errorMessage = (Label)FindName("PasswordErrorMessage" + number);
-            if (flag)
+            if (isValid)
             {
                 ((Border)border).BorderBrush = Brushes.White;
                 errorButton.Visibility = Visibility.Hidden;

@@ -42,13 +42,13 @@ namespace EvraDex.Dialogs
         }
         /// <summary>設定PasswordBox顯示的錯誤圖示</summary>
         /// <param name="sender">觸發者</param>
-        /// <param name="flag">true => normal,false => error</param>
-        private void SetBorderBrush(PasswordBox sender, bool flag = true)
+        /// <param name="isValid">true => normal,false => error</param>
+        private void SetBorderBrush(PasswordBox sender, bool isValid = true)
         {
             // The casts rely on the layout Border > DockPanel > PasswordBox from the XAML.
             // Changing that nesting breaks these lookups.
             DependencyObject border = ((DockPanel)sender.Parent).Parent;
-            if (flag)
+            if (isValid)
             {
                 ((Border)border).BorderBrush = Brushes.White;
                 PasswordErrorButton.Visibility = Visibility.Hidden;

@@ -53,20 +53,20 @@ namespace EvraDex.Dialogs
             // 負責處理與原執行緒的連繫事件
 
             this.Dispatcher.Invoke(new Action(()=> { 
-                // mTotalFiles must be positive. Each file owns a band of p1 = 100/total percent.
+                // mTotalFiles must be positive. Each file owns a band of 100/total percent.
                 // With 4 files, file 2 and rnd 40, the band is 25–50 and each tick adds 1–9, since
                 // Next excludes its upper bound.
-                int ttt = _rnd / mTotalFiles;               
+                int maxStep = _rnd / mTotalFiles;               
                 Random rnd1 = new Random();
-                int val = rnd1.Next(1, ttt > 0 ? ttt : 1);
-                int p1 = 100 / mTotalFiles;                 
-                if (pbStatus.Value + val > p1 * mNowFile)
+                int val = rnd1.Next(1, maxStep > 0 ? maxStep : 1);
+                int band = 100 / mTotalFiles;                 
+                if (pbStatus.Value + val > band * mNowFile)
                 {
-                    pbStatus.Value = p1 * mNowFile;
+                    pbStatus.Value = band * mNowFile;
                 }
-                else if (pbStatus.Value + val < p1 * (mNowFile - 1))
+                else if (pbStatus.Value + val < band * (mNowFile - 1))
                 {
-                    pbStatus.Value = p1 * (mNowFile - 1) + val;
+                    pbStatus.Value = band * (mNowFile - 1) + val;
                 }
                 else
                 {
