@@ -202,8 +202,8 @@ namespace EvraDex
             {
             }
             // tmp is missing when startup shut down before creating it.
-            var files2 = Directory.Exists(AppDomain.CurrentDomain.BaseDirectory + "\\tmp") ? Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory + "\\tmp") : new string[0];
-            foreach (string d in files2)
+            var tmpFiles = Directory.Exists(AppDomain.CurrentDomain.BaseDirectory + "\\tmp") ? Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory + "\\tmp") : new string[0];
+            foreach (string d in tmpFiles)
             {
                 try
                 {
@@ -467,8 +467,8 @@ namespace EvraDex
                             // The same timestamp, camera 1's position minus 36 ms, is used for all
                             // three files. Example: a position of 00:01:05.020 becomes
                             // "00:01:04.984".
-                            TimeSpan nn = App.Current.MediaElement1.Position - new TimeSpan(0, 0, 0, 0, 36);
-                            string nowpointime = nn.ToString(@"hh\:mm\:ss\.fff");
+                            TimeSpan position = App.Current.MediaElement1.Position - new TimeSpan(0, 0, 0, 0, 36);
+                            string seekTime = position.ToString(@"hh\:mm\:ss\.fff");
                             // PlayerIndex 0 is the three-camera layout set by ZoomCommand, and 1
                             // to 3 mean that camera is enlarged. Only the cameras visible in the
                             // current layout are captured.
@@ -485,7 +485,7 @@ namespace EvraDex
                                     // padded to 2090 wide before correction.
                                     RunFFMPEG(string.Format(
                                     " -i \"{0}\" -ss \"{1}\" -muxdelay 0 -y -vf \"crop = 1920:1040:0:0,pad=2090:1040:(ow-iw)/2:(oh-ih)/2,lenscorrection = cx = 0.5:cy = 0.5:k1 = -0.28214:k2 =  0.066549\" -preset veryfast  -vframes 1 \"{2}\"",
-                                    App.Current.MediaElement1.Source.LocalPath, nowpointime, headpicture));
+                                    App.Current.MediaElement1.Source.LocalPath, seekTime, headpicture));
                                 }
                                 else
                                 {
@@ -493,7 +493,7 @@ namespace EvraDex
                                     // discards frames up to the timestamp. This is frame-accurate
                                     // but takes longer the further into the file the position is.
                                     String cmd = string.Format(" -i \"{0}\" -ss \"{1}\" -muxdelay 0 -y -vsync 1 -r 28 -vframes 1 \"{2}\"",
-                                    App.Current.MediaElement1.Source.LocalPath, nowpointime, headpicture);
+                                    App.Current.MediaElement1.Source.LocalPath, seekTime, headpicture);
                                     RunFFMPEG(cmd);
                                 }
 
@@ -508,7 +508,7 @@ namespace EvraDex
 
                                 RunFFMPEG(string.Format(
                                     "-i \"{0}\" -ss \"{1}\" -muxdelay 0 -y -vsync 1 -r 28 -vframes 1 \"{2}\"",
-                                    App.Current.MediaElement2.Source.LocalPath, nowpointime, frontpicture));
+                                    App.Current.MediaElement2.Source.LocalPath, seekTime, frontpicture));
                                 // The first frame captured always goes into img1. An enlarged
                                 // camera 2 or 3 therefore fills the single 1280x720 layout instead
                                 // of a bottom slot.
@@ -527,7 +527,7 @@ namespace EvraDex
                             {
                                 var leftpicture = System.IO.Path.GetTempPath() + "Media03.jpg";
                                 String cmd = string.Format(" -i \"{0}\" -ss \"{1}\" -muxdelay 0 -y -vsync 1 -r 28 -vframes 1 \"{2}\"",
-                                    App.Current.MediaElement3.Source.LocalPath, nowpointime, leftpicture);
+                                    App.Current.MediaElement3.Source.LocalPath, seekTime, leftpicture);
                                 RunFFMPEG(cmd);
                                 if (img1 == null)
                                 {

@@ -78,9 +78,9 @@ namespace EvraDex
             int[] events = Enumerable.Range(1, 4).Select(code => files.Count(x => x.Event == code.ToString())).ToArray();
 
             _viewModel.total = TimeSpan.FromSeconds(speeds.Count);
-            _viewModel.total2 = TimeSpan.FromSeconds(idle);
+            _viewModel.totalIdle = TimeSpan.FromSeconds(idle);
             _viewModel.RecordTime = ToHms(_viewModel.total);
-            _viewModel.IdleTime = ToHms(_viewModel.total2);
+            _viewModel.IdleTime = ToHms(_viewModel.totalIdle);
             _viewModel.Trip = (speeds.Sum() / 3600).ToString("0.0") + " km";
             _viewModel.Maxsp = (speeds.Count > 0 ? speeds.Max() : 0).ToString("0") + " km/h";
             _viewModel.EVENT1 = events[0];

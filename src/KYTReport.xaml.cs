@@ -45,7 +45,7 @@ namespace EvraDex
             Init();
         }
 
-        public KYTReport(System.Drawing.Bitmap leftImage, PngBitmapEncoder GoogleImage, PngBitmapEncoder SpeedChartImage, List<GNSSPacket> gNSSPackets, string screenshotImage, String carNo, int index = 0)
+        public KYTReport(System.Drawing.Bitmap leftImage, PngBitmapEncoder googleImage, PngBitmapEncoder speedChartImage, List<GNSSPacket> gNSSPackets, string screenshotImage, String carNo, int index = 0)
         {
             InitializeComponent();
             _carNo = carNo;
@@ -53,7 +53,7 @@ namespace EvraDex
             _index = index;
             // The fields must be assigned before Init, because Init reads _gNSSPackets and _index.
             Init();
-            ImageLoad(leftImage, GoogleImage, SpeedChartImage, screenshotImage);
+            ImageLoad(leftImage, googleImage, speedChartImage, screenshotImage);
             LoadGoogleMap();
         }
         private ImageSource LeftImageSource { get; set; }
@@ -179,7 +179,7 @@ namespace EvraDex
         }
         #region event of load google map
 
-        object sender1;
+        object mapView;
         public async void LoadGoogleMap()
         {
             string result = "";
@@ -197,7 +197,7 @@ namespace EvraDex
                     result = "ok";
                     this.Dispatcher.Invoke(() =>
                     {
-                        ((Microsoft.Web.WebView2.Wpf.WebView2)sender1).CoreWebView2
+                        ((Microsoft.Web.WebView2.Wpf.WebView2)mapView).CoreWebView2
                         .AddHostObjectToScript("HtmlInteropInternalTestClass", new HtmlInteropInternalTestClass());
                         SetBrowserCompatibilityMode();
                     });
@@ -338,7 +338,7 @@ namespace EvraDex
         {
             // The control is kept so that the host object can be registered once the map page has
             // loaded.
-            sender1 = sender;
+            mapView = sender;
             var _ = ((Microsoft.Web.WebView2.Wpf.WebView2)sender).CoreWebView2;
         }
 
@@ -475,20 +475,20 @@ namespace EvraDex
             #region save as xps (default)
             // A single fixed temp file name is used. File.Delete does not throw when the file is
             // missing, and it clears any leftover from an earlier save.
-            var tempDocument1 = Path.GetTempPath() + "temp.xps";
-            File.Delete(tempDocument1);
+            var tempDocument = Path.GetTempPath() + "temp.xps";
+            File.Delete(tempDocument);
 
-            XpsDocument xpsDocument1 = new XpsDocument(tempDocument1, FileAccess.ReadWrite);
-            var writer1 = XpsDocument.CreateXpsDocumentWriter(xpsDocument1);
-            writer1.Write(document);
+            XpsDocument xpsDocument = new XpsDocument(tempDocument, FileAccess.ReadWrite);
+            var xpsWriter = XpsDocument.CreateXpsDocumentWriter(xpsDocument);
+            xpsWriter.Write(document);
             // The XPS package must be closed before conversion so that the file is complete on
             // disk.
-            xpsDocument1.Close();
+            xpsDocument.Close();
 
             #endregion
             // The temporary XPS is converted into a PDF at the path the user chose, replacing any
             // file already there.
-            XpsConverter.Convert(tempDocument1, sFileDialog.FileName, 1);
+            XpsConverter.Convert(tempDocument, sFileDialog.FileName, 1);
 
             #endregion
 

@@ -36,7 +36,7 @@ namespace EvraDex
         /// </summary>
         private int now_play_index;
         private System.Timers.Timer _TimersTimer;
-        private System.Timers.Timer _TimersTimer2;
+        private System.Timers.Timer _gnssTimer;
         private bool _isAVIRunning;
         private bool _filter_event;
         private bool _filter_hand_event;
@@ -77,7 +77,7 @@ namespace EvraDex
         /// <summary>
         /// True during the first half of each second of playback; see OnGNSSReceive.
         /// </summary>
-        private bool first5ms = true;
+        private bool firstHalfSecond = true;
 
         private delegate void setMediaPosDel();
 
@@ -264,7 +264,7 @@ namespace EvraDex
         {
             // _isLoaded is forced true so LoadVideo's guard does not drop the call below.
             _isLoaded = true;
-            first5ms = true;
+            firstHalfSecond = true;
 
             // The next clip is the entry after the current ID in the same filtered, DT-ordered
             // view the list shows. If now_play_index is not in that view, SkipWhile consumes
@@ -296,7 +296,7 @@ namespace EvraDex
         /// </summary>
         private void Media01_MediaOpened1(object sender, MediaOpenedEventArgs e)
         {
-            _TimersTimer2.Start();
+            _gnssTimer.Start();
         }
 
         /// <summary>
@@ -349,9 +349,9 @@ namespace EvraDex
 
             // App.Current.PlayerTimer ticks every 500 ms, giving two GNSS updates per second, one
             // in each half.
-            _TimersTimer2 = App.Current.PlayerTimer;
-            _TimersTimer2.Interval = 500;
-            _TimersTimer2.Elapsed += _TimersTimer2_Elapsed;
+            _gnssTimer = App.Current.PlayerTimer;
+            _gnssTimer.Interval = 500;
+            _gnssTimer.Elapsed += GnssTimer_Elapsed;
 
             if (Directory.Exists(Settings.Default.LastSelectFloderPath))
             {
@@ -1013,10 +1013,10 @@ namespace EvraDex
         {
             ViewerSettings settings = new ViewerSettings { Owner = this };
             settings.ShowDialog();
-            settings.Closed += Settings_Closed1;
+            settings.Closed += ViewerSettings_Closed;
         }
 
-        private void Settings_Closed1(object sender, EventArgs e)
+        private void ViewerSettings_Closed(object sender, EventArgs e)
         {
             Activate();
         }
@@ -1036,11 +1036,11 @@ namespace EvraDex
             DrivingDiagnosis diagnosis = new DrivingDiagnosis(files,
                 dtpStartDT.Text + " " + dtpStartTime.Text + "~" + dtpEndDT.Text + " " + dtpEndTime.Text);
             diagnosis.Owner = this;
-            diagnosis.Closed += Settings_Closed2;
+            diagnosis.Closed += DrivingDiagnosis_Closed;
             diagnosis.ShowDialog();
         }
 
-        private void Settings_Closed2(object sender, EventArgs e)
+        private void DrivingDiagnosis_Closed(object sender, EventArgs e)
         {
             Activate();
         }
@@ -1237,8 +1237,8 @@ namespace EvraDex
             _isLoaded = false;
             // The GNSS timer stays stopped for the whole load, so OnGNSSReceive never reads
             // currentVideoA while it is being replaced. Media01_MediaOpened1 restarts it.
-            if (_TimersTimer2 != null)
-                _TimersTimer2.Stop();
+            if (_gnssTimer != null)
+                _gnssTimer.Stop();
 
             if (!_load_google_map_flag)
                 LoadGoogleMap();
@@ -1575,9 +1575,9 @@ namespace EvraDex
                 // below 12, so it is true; at 12.7 s, 12.2 ≥ 12, so it is false. With the 500 ms
                 // timer the ticks alternate between the first-half fields (SpcntNum, PinBrake, the
                 // map step) and the second-half fields (SpcntNum1, PinBrake1).
-                first5ms = !(Media01.Position.TotalSeconds - 0.5 >= (int)Media01.Position.TotalSeconds);
+                firstHalfSecond = !(Media01.Position.TotalSeconds - 0.5 >= (int)Media01.Position.TotalSeconds);
 
-                if (first5ms)
+                if (firstHalfSecond)
                 {
                     await Dispatcher.BeginInvoke(new Action(() =>
                     {
@@ -1624,7 +1624,7 @@ namespace EvraDex
                         {
                             // The live speed shows SpcntNum in the first half-second and SpcntNum1
                             // in the second, matching the chart's +0.5 s and +1.0 s points.
-                            if (first5ms)
+                            if (firstHalfSecond)
                                 ViewModel.SpeedChart.Speed = (int)(item.SPCNT.SpcntNum * 2u * 3600u / 637u / item.ID3.id3);
                             else
                                 ViewModel.SpeedChart.Speed = (int)(item.SPCNT.SpcntNum1 * 2u * 3600u / 637u / item.ID3.id3);
@@ -1638,7 +1638,7 @@ namespace EvraDex
                     {
                     }
 
-                    if (first5ms)
+                    if (firstHalfSecond)
                     {
                         // The indicator lights read the previous second's packet, not item. The
                         // brake light takes PinBrake in the first half and PinBrake1 in the
@@ -1698,9 +1698,9 @@ namespace EvraDex
                         EventLight.Stroke = (Brush)new BrushConverter().ConvertFromString("#33FFFFFF");
                     }
 
-                    // The flip lasts only until the next tick, which recomputes first5ms from the
-                    // position before reading it.
-                    first5ms = !first5ms;
+                    // The flip lasts only until the next tick, which recomputes firstHalfSecond from
+                    // the position before reading it.
+                    firstHalfSecond = !firstHalfSecond;
                 }));
             }
         }
@@ -1983,7 +1983,7 @@ namespace EvraDex
         /// Runs on a thread-pool thread, so the UI work goes through Invoke. OnGNSSReceive is async
         /// void, so Invoke returns at its first await, not when the update is done.
         /// </summary>
-        private void _TimersTimer2_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
+        private void GnssTimer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
         {
             GC.Collect();
             Dispatcher.Invoke(new Action(OnGNSSReceive));

@@ -61,18 +61,18 @@ namespace EvraDex.Controls
                     // Seconds is the seconds part of the TimeSpan, 0 to 59, not the total, so it
                     // restarts every minute.
                     var now = App.Current.MediaElement1.Position.Seconds;
-                    var g = TimeLine.Maximum - TimeLine.Minimum;
+                    var width = TimeLine.Maximum - TimeLine.Minimum;
                     if (TimeLine.Minimum >= now)
                     {
                         TimeLine.Minimum = now > 0 ? now : 0;
-                        TimeLine.Maximum = now + g;
+                        TimeLine.Maximum = now + width;
                     }
                     // Example with width 20: now 30 gives 30 to 50; now 50 gives 40 to 60, as the
                     // right edge never passes 60.
                     if (TimeLine.Maximum <= now)
                     {
-                        TimeLine.Minimum = now + g > 60d ? 60d - g : now;
-                        TimeLine.Maximum = now + g > 60d ? 60d : now + g;
+                        TimeLine.Minimum = now + width > 60d ? 60d - width : now;
+                        TimeLine.Maximum = now + width > 60d ? 60d : now + width;
                     }
                 }
             }

@@ -9,7 +9,7 @@ namespace EvraDex.ViewModels
     public class DrivingDiagnosisViewModel
     {
         public TimeSpan total { get; set; }
-        public TimeSpan total2 { get; set; }
+        public TimeSpan totalIdle { get; set; }
         public string SelectedDate { get; set; }
         public string FactoryNo { get; set; }
         public string CarNo { get; set; }
