@@ -165,7 +165,7 @@ namespace EvraDex
                     {
                         File.Delete(d);
                     }
-                    catch (Exception c)
+                    catch (Exception)
                     { }
 
                 }
@@ -198,7 +198,7 @@ namespace EvraDex
                 App.Current.MediaElement3.Close();
                 
             }
-            catch (Exception ex)
+            catch (Exception)
             {
             }
             // tmp is missing when startup shut down before creating it.
@@ -209,7 +209,7 @@ namespace EvraDex
                 {
                     File.Delete(d);
                 }
-                catch (Exception c)
+                catch (Exception)
                 {
 
                 }
@@ -555,7 +555,7 @@ namespace EvraDex
                                         {
                                             bmp.Save(sfd.FileName, System.Drawing.Imaging.ImageFormat.Jpeg);
                                         }
-                                        catch (Exception ex)
+                                        catch (Exception)
                                         {
                                             saveFailed = true;
                                         }
@@ -586,7 +586,7 @@ namespace EvraDex
                                         {
                                             bmp.Save(sfd.FileName, System.Drawing.Imaging.ImageFormat.Jpeg);
                                         }
-                                        catch (Exception ex)
+                                        catch (Exception)
                                         {
                                             saveFailed = true;
                                         }

@@ -182,7 +182,6 @@ namespace EvraDex
         object mapView;
         public async void LoadGoogleMap()
         {
-            string result = "";
             sURL = sURL.ToLower().Replace("\\", "/");
             webGoogleMap.Source = new Uri(sURL);
             webGoogleMap.NavigationCompleted += WebGoogleMap_NavigationCompleted;
@@ -194,7 +193,6 @@ namespace EvraDex
                 if (condition.Wait(5000))
                 {
                     condition.Reset();
-                    result = "ok";
                     this.Dispatcher.Invoke(() =>
                     {
                         ((Microsoft.Web.WebView2.Wpf.WebView2)mapView).CoreWebView2
@@ -204,7 +202,6 @@ namespace EvraDex
                 }
                 else
                 {
-                    result = "timeout";
                     MessageBox.Show("読込に失敗しました。");
                 }
             });

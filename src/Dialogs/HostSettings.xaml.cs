@@ -96,7 +96,7 @@ namespace EvraDex.Dialogs
                 // for this to match. For example, "0080" becomes 80, which selects "80".
                 if (setup_value.ContainsKey("SPEED_LIMIT") && !string.IsNullOrEmpty(setup_value["SPEED_LIMIT"]) && setup_value["SPEED_LIMIT"] != "0000")
                 {
-                    int speedlimit = Convert.ToInt32(setup_value["SPEED_LIMIT"].ToString());
+                    int speedlimit = Convert.ToInt32(setup_value["SPEED_LIMIT"]);
                     this.TextSetting_ComboBoxItem4.SelectedValue = speedlimit.ToString();
                     this.TextSetting_CheckBox4.IsChecked = true;
                 }
@@ -325,9 +325,7 @@ namespace EvraDex.Dialogs
                 }
                 // Index 0 is the 1-minute entry. The list stays hidden and disabled until
                 // ComboBoxItem1 is set to 0.
-                int indexToSelect = 0;
-
-                this.OperationSetting_ComboBoxItem2.SelectedIndex = indexToSelect;
+                this.OperationSetting_ComboBoxItem2.SelectedIndex = 0;
 
                 this.OperationSetting_ComboBoxItem1.SelectedValue = 1;
                 this.OperationSetting_ComboBoxItem2.IsEnabled = false;
@@ -384,7 +382,7 @@ namespace EvraDex.Dialogs
                     MessageBox.Show(FindResource("SaveFail").ToString());
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 // Any exception thrown while building the values comes here, such as a null
                 // SelectedValue or a clock text that does not match the format. Nothing is written
@@ -461,7 +459,7 @@ namespace EvraDex.Dialogs
                     writer.WriteLine("LOGIC=1");
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 return false;
             }

@@ -152,9 +152,9 @@ namespace EvraDex.Helper
             if (duration.TotalSeconds <= 0)
                 return "∞";
             else if (duration.TotalMinutes < 100)
-                return $"{System.Convert.ToInt64(Math.Floor(duration.TotalMinutes)):00}:{System.Convert.ToInt64(duration.Seconds):00}";
+                return $"{System.Convert.ToInt64(Math.Floor(duration.TotalMinutes)):00}:{duration.Seconds:00}";
             else
-                return $"{System.Convert.ToInt64(Math.Floor(duration.TotalHours))}h {System.Convert.ToInt64(duration.Minutes)}m";
+                return $"{System.Convert.ToInt64(Math.Floor(duration.TotalHours))}h {duration.Minutes}m";
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)

@@ -23,7 +23,7 @@ namespace EvraDex.Helper
             if (!(value is double)) return 0d;
             // There are 10,000,000 ticks per second, so 1.5 becomes 15,000,000 ticks.
             // Convert.ToInt64 rounds any fraction of a tick.
-            var ts = TimeSpan.FromTicks(System.Convert.ToInt64(10000000 * (double)value));
+            var ts = TimeSpan.FromTicks(System.Convert.ToInt64(TimeSpan.TicksPerSecond * (double)value));
             if (targetType == typeof(TimeSpan))
                 return ts;
             if (targetType == typeof(Duration))

@@ -27,9 +27,8 @@ namespace EvraDex.PrintWindow
             txtCarNo.Text = _viewModel.CarNo;
             txtUser.Text = _viewModel.UserName;
             Memo1.Text = _viewModel.Memo;
-            // A null DiagramImage passes through the cast and leaves the chart empty; any value
-            // that is not an ImageSource throws.
-            CanvasPanel.Source = (ImageSource)_viewModel.DiagramImage; 
+            // A null DiagramImage leaves the chart empty.
+            CanvasPanel.Source = _viewModel.DiagramImage; 
             // EVENT1 to EVENT4 land in txtEvent0 to txtEvent3, one index lower, each with the
             // count suffix.
             txtEvent0.Text = $"{_viewModel.EVENT1}回";
